@@ -419,6 +419,8 @@ namespace BmCom
                 _ParameterSet.FileHistory = psTemp.FileHistory;
                 _ParameterSet.DataCollectionPort = psTemp.DataCollectionPort;
                 _ParameterSet.DataCollectionBaudRate = psTemp.DataCollectionBaudRate;
+                _ParameterSet.DataCollectionPort2 = psTemp.DataCollectionPort2;
+                _ParameterSet.DataCollectionBaudRate2 = psTemp.DataCollectionBaudRate2;
                 _ParameterSet.DataCollectionLogPath = psTemp.DataCollectionLogPath;
                 _ParameterSet.DataCollectionSynchPath = psTemp.DataCollectionSynchPath;
                 _ParameterSet.DataCollectionFileExtension = psTemp.DataCollectionFileExtension;
@@ -478,6 +480,8 @@ namespace BmCom
                 _ParameterSet.FileHistory = psTemp.FileHistory;
                 _ParameterSet.DataCollectionPort = psTemp.DataCollectionPort;
                 _ParameterSet.DataCollectionBaudRate = psTemp.DataCollectionBaudRate;
+                _ParameterSet.DataCollectionPort2 = psTemp.DataCollectionPort2;
+                _ParameterSet.DataCollectionBaudRate2 = psTemp.DataCollectionBaudRate2;
                 _ParameterSet.DataCollectionLogPath = psTemp.DataCollectionLogPath;
                 _ParameterSet.DataCollectionSynchPath = psTemp.DataCollectionSynchPath;
                 _ParameterSet.DataCollectionFileExtension = psTemp.DataCollectionFileExtension;

@@ -53,6 +53,14 @@ namespace BmCom.Tests
             Assert.True(app.IgnoreEmptyLines);
             Assert.Null(app.DataCollectionPort);
             Assert.Equal("en-GB", Program.CultureNew);
+
+            foreach (string root in new[] { "ParameterSetVersion4", "ParameterSetVersion5" })
+            {
+                app = Load("<" + root + "><DataCollectionPort2>COM4</DataCollectionPort2>"
+                    + "<DataCollectionBaudRate2>38400</DataCollectionBaudRate2></" + root + ">");
+                Assert.Equal("COM4", app.DataCollectionPort2);
+                Assert.Equal(38400, app.DataCollectionBaudRate2);
+            }
         }
 
         [Theory]
