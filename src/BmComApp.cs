@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
@@ -272,15 +273,17 @@ namespace BmCom
             // format, all seven fail and the defaults of a new ParameterSetVersion7 remain.
             if (!GetParameterSetVersion7())
                 if (!GetParameterSetVersion6())
+                {
+                    // Make sure that encoding is set to something (missing from versions before 6)
+                    DataCollectionFileEncoding1 = "utf-8";
+                    DataCollectionFileEncoding2 = "utf-8";
+
                     if (!GetParameterSetVersion5())
                         if (!GetParameterSetVersion4())
                             if (!GetParameterSetVersion3())
                                 if (!GetParameterSetVersion2())
                                     GetParameterSetVersion1();
-
-            // Make sure that encoding is set to something (in case missing from older version)
-            DataCollectionFileEncoding1 = "utf-8";
-            DataCollectionFileEncoding2 = "utf-8";
+                }
 
             // Culture is null when the file was version 1 or nothing could be read.
             Program.CultureNew = Culture;
@@ -702,13 +705,13 @@ namespace BmCom
 
 
                 XmlSerializer serializer = new XmlSerializer(_ParameterSet.GetType());
-                // CreateText empties any existing file first. If serialization then fails, the
-                // partial file matches no format on the next start and every setting falls back to
-                // its default.
-                txtParameterSetVersion = File.CreateText(Program.SystemFilePath + FileName);
+                // Serialized into memory first, so a failure midway leaves the existing file whole.
+                MemoryStream memorySettings = new MemoryStream();
+                txtParameterSetVersion = new StreamWriter(memorySettings, new UTF8Encoding(false));
                 serializer.Serialize(txtParameterSetVersion, _ParameterSet);
 
                 txtParameterSetVersion.Flush();
+                File.WriteAllBytes(Program.SystemFilePath + FileName, memorySettings.ToArray());
             }
             catch
             {

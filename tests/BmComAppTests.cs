@@ -48,8 +48,9 @@ namespace BmCom.Tests
             Assert.Equal("sv-SE", Program.CultureNew);
 
             app = Load("<ParameterSetVersion7><ConfigPort>COM7</ConfigPort><IgnoreEmptyLines>true</IgnoreEmptyLines>"
-                + "<Culture>en-GB</Culture></ParameterSetVersion7>");
+                + "<DataCollectionFileEncoding2>windows-1252</DataCollectionFileEncoding2><Culture>en-GB</Culture></ParameterSetVersion7>");
             Assert.Equal("COM7", app.ConfigPort);
+            Assert.Equal("windows-1252", app.DataCollectionFileEncoding2);
             Assert.True(app.IgnoreEmptyLines);
             Assert.Null(app.DataCollectionPort);
             Assert.Equal("en-GB", Program.CultureNew);
