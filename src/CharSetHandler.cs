@@ -68,7 +68,7 @@ namespace BmCom
                                 // The first entry for a given byte or character wins. A later line
                                 // repeating either one is skipped, which keeps the lookup in both
                                 // directions one-to-one.
-                                if (_CharacterTranslations.Where(m => m.Character == charValue || m.Value == byteValue).ToList().Count == 0)
+                                if (!_CharacterTranslations.Any(m => m.Character == charValue || m.Value == byteValue))
                                 {
                                     _CharacterTranslations.Add(new CharacterTranslation(byteValue, charValue));
                                 }
@@ -86,7 +86,8 @@ namespace BmCom
                         {
                             txtFile.Close();
                             txtFile.Dispose();
-                        }}
+                        }
+                    }
                     catch
                     {}
                 }
@@ -118,7 +119,7 @@ namespace BmCom
                     else
                     {
                         /// Non-ASCII character, use translation table
-                        var x = _CharacterTranslations.Where(m => m.Value == b[i]).ToList().FirstOrDefault();
+                        var x = _CharacterTranslations.FirstOrDefault(m => m.Value == b[i]);
 
                         // Bytes with no entry are dropped, so the result can be shorter than
                         // count. For example, {65, 200, 66} with 200 unmapped gives "AB".
@@ -149,7 +150,7 @@ namespace BmCom
 
                 for (int i = 0; i < str.Length; i++)
                 {
-                    var x = _CharacterTranslations.Where(m => m.Character == str[i]).ToList().FirstOrDefault();
+                    var x = _CharacterTranslations.FirstOrDefault(m => m.Character == str[i]);
 
                     if (x != null)
                     {
