@@ -119,14 +119,14 @@ namespace BmCom
                     else
                     {
                         /// Non-ASCII character, use translation table
-                        var x = _CharacterTranslations.FirstOrDefault(m => m.Value == b[i]);
+                        var translation = _CharacterTranslations.FirstOrDefault(m => m.Value == b[i]);
 
                         // Bytes with no entry are dropped, so the result can be shorter than
                         // count. For example, {65, 200, 66} with 200 unmapped gives "AB".
-                        if (x != null)
+                        if (translation != null)
                         {
                             /// Found character in translation array
-                            str.Append(x.Character);
+                            str.Append(translation.Character);
                         }
                     }
                 }
@@ -150,12 +150,12 @@ namespace BmCom
 
                 for (int i = 0; i < str.Length; i++)
                 {
-                    var x = _CharacterTranslations.FirstOrDefault(m => m.Character == str[i]);
+                    var translation = _CharacterTranslations.FirstOrDefault(m => m.Character == str[i]);
 
-                    if (x != null)
+                    if (translation != null)
                     {
                         /// Found character in translation table
-                        b[i] = x.Value;
+                        b[i] = translation.Value;
                     }
                     else
                     {
